@@ -165,24 +165,22 @@ internal sealed class Module1
 		byte lengthBytes = (byte) (rBufArray[Offset] & 15);
 		for (int k = lengthBytes; k > 0; k--)
 		{
-			*((long*) DataRun) = *((long*) DataRun) + (rBufArray[Offset + k] << ((k - 1) * 8));
+			*((long*) DataRun) = *((long*) DataRun) + ((long) rBufArray[Offset + k] << ((k - 1) * 8));
 		}
 		// The top bit of the last offset byte marks a negative relative offset; without the sign
 		// extension below, a backward jump would read as a huge forward cluster offset.
 		if ((rBufArray[(Offset + lengthBytes) + offsetBytes] & 0x80) == 0x80)
 		{
-			// Fills every byte above the offset width with 0xFF and then adds 1, so that adding
-			// the raw bytes afterwards yields the two's-complement negative value. The shift is
-			// done on an int, so it wraps for byte positions past the fourth.
+			// Fills every byte above the offset width with 0xFF, so that adding the raw bytes
+			// afterwards yields the two's-complement negative value.
 			for (int k = 8; k > offsetBytes; k--)
 			{
-				*((long*) ((byte*) DataRun + 8)) = *((long*) ((byte*) DataRun + 8)) + (0xff << ((k - 1) * 8));
+				*((long*) ((byte*) DataRun + 8)) = *((long*) ((byte*) DataRun + 8)) + (0xffL << ((k - 1) * 8));
 			}
-			*((long*) ((byte*) DataRun + 8)) = *((long*) ((byte*) DataRun + 8)) + 1L;
 		}
 		for (int k = offsetBytes; k > 0; k--)
 		{
-			*((long*) ((byte*) DataRun + 8)) = *((long*) ((byte*) DataRun + 8)) + (rBufArray[(Offset + lengthBytes) + k] << ((k - 1) * 8));
+			*((long*) ((byte*) DataRun + 8)) = *((long*) ((byte*) DataRun + 8)) + ((long) rBufArray[(Offset + lengthBytes) + k] << ((k - 1) * 8));
 		}
 		// Returns the offset of the next run header: one header byte plus the length bytes plus
 		// the offset bytes. A header byte of zero ends the list.
