@@ -26,7 +26,7 @@ namespace fte
 			volume = Open("\\\\.\\" + drive, 0);
 			if (volume == (void*) -1)
 			{
-				report.AppendLine(drive + " is not an NTFS volume");
+				report.AppendLine(drive + " cannot be opened");
 			}
 			else
 			{
