@@ -151,8 +151,7 @@ internal sealed class Module1
 			i++;
 			if (rBufArray[Offset] == 0)
 			{
-				int count = i;
-				return count;
+				return i;
 			}
 		}
 	}
@@ -517,11 +516,9 @@ internal sealed class Module1
 	[STAThread]
 	internal static int Main(string[] args)
 	{
-		int num = 0;
 		Application.EnableVisualStyles();
 		Application.SetCompatibleTextRenderingDefault(false);
 		Application.Run(new fte.Form1());
-		num = 0;
-		return num;
+		return 0;
 	}
 }
