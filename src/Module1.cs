@@ -142,12 +142,12 @@ internal sealed class Module1
 		int i = 0;
 		while (true)
 		{
-			byte b = (byte) (rBufArray[Offset] >> 4);
-			byte n = (byte) (rBufArray[Offset] & 15);
+			byte offsetBytes = (byte) (rBufArray[Offset] >> 4);
+			byte lengthBytes = (byte) (rBufArray[Offset] & 15);
 			// Skips one run, which is one header byte plus its length and offset byte counts. The
 			// loop only stops on a zero header byte, so a run list without one reads past the
 			// buffer.
-			Offset = ((Offset + b) + n) + 1;
+			Offset = ((Offset + offsetBytes) + lengthBytes) + 1;
 			i++;
 			if (rBufArray[Offset] == 0)
 			{
