@@ -116,7 +116,7 @@ internal sealed class Module1
 	internal unsafe static int ParseAtrResident(AtrResident* atrr, byte[] rBufArray, int offset)
 	{
 		*((int*) atrr) = BitConverter.ToInt32(rBufArray, offset + 0x10);
-		*((short*) ((byte*) atrr + 4)) = (short) BitConverter.ToInt32(rBufArray, offset + 20);
+		*((short*) ((byte*) atrr + 4)) = BitConverter.ToInt16(rBufArray, offset + 20);
 		return 0;
 	}
 
@@ -305,7 +305,7 @@ internal sealed class Module1
 		{
 			return -1;
 		}
-		*((short*) ((byte*) idxe + 6)) = (short) BitConverter.ToUInt16(rBufArray, offset + 10);
+		*((short*) ((byte*) idxe + 6)) = BitConverter.ToInt16(rBufArray, offset + 10);
 		if ((*((short*) ((byte*) idxe + 6)) > 0x1000) || (*((short*) ((byte*) idxe + 6)) < 0))
 		{
 			return -1;
