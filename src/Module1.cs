@@ -7,43 +7,43 @@ using System.Windows.Forms;
 internal sealed class Module1
 {
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern void Sleep(uint p0);
+	public static extern void Sleep(uint dwMilliseconds);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int wcsncat_s(char* p0, uint p1, char* p2, uint p3);
+	public static extern unsafe int wcsncat_s(char* strDest, uint numberOfElements, char* strSource, uint count);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int wcsncpy_s(char* p0, uint p1, char* p2, uint p3);
+	public static extern unsafe int wcsncpy_s(char* strDest, uint numberOfElements, char* strSource, uint count);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int SetFilePointerEx(void* p0, _LARGE_INTEGER p1, _LARGE_INTEGER* p2, uint p3);
+	public static extern unsafe int SetFilePointerEx(void* hFile, _LARGE_INTEGER liDistanceToMove, _LARGE_INTEGER* lpNewFilePointer, uint dwMoveMethod);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void free(void* p0);
+	public static extern unsafe void free(void* memblock);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void* malloc(uint p0);
+	public static extern unsafe void* malloc(uint size);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int FindClose(void* p0);
+	public static extern unsafe int FindClose(void* hFindFile);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int FindNextFileW(void* p0, _WIN32_FIND_DATAW* p1);
+	public static extern unsafe int FindNextFileW(void* hFindFile, _WIN32_FIND_DATAW* lpFindFileData);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int wcscmp(char* p0, char* p1);
+	public static extern unsafe int wcscmp(char* string1, char* string2);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void* FindFirstFileW(char* p0, _WIN32_FIND_DATAW* p1);
+	public static extern unsafe void* FindFirstFileW(char* lpFileName, _WIN32_FIND_DATAW* lpFindFileData);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe uint wcslen(char* p0);
+	public static extern unsafe uint wcslen(char* str);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int GetFileInformationByHandle(void* p0, _BY_HANDLE_FILE_INFORMATION* p1);
+	public static extern unsafe int GetFileInformationByHandle(void* hFile, _BY_HANDLE_FILE_INFORMATION* lpFileInformation);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int GetFileInformationByHandleEx(void* p0, _FILE_INFO_BY_HANDLE_CLASS p1, void* p2, uint p3);
+	public static extern unsafe int GetFileInformationByHandleEx(void* hFile, _FILE_INFO_BY_HANDLE_CLASS FileInformationClass, void* lpFileInformation, uint dwBufferSize);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int DeviceIoControl(void* p0, uint p1, void* p2, uint p3, void* p4, uint p5, uint* p6, _OVERLAPPED* p7);
+	public static extern unsafe int DeviceIoControl(void* hDevice, uint dwIoControlCode, void* lpInBuffer, uint nInBufferSize, void* lpOutBuffer, uint nOutBufferSize, uint* lpBytesReturned, _OVERLAPPED* lpOverlapped);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe uint GetDriveTypeW(char* p0);
+	public static extern unsafe uint GetDriveTypeW(char* lpRootPathName);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int CloseHandle(void* p0);
+	public static extern unsafe int CloseHandle(void* hObject);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void* CreateFileW(char* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+	public static extern unsafe void* CreateFileW(char* lpFileName, uint dwDesiredAccess, uint dwShareMode, _SECURITY_ATTRIBUTES* lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, void* hTemplateFile);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void* memcpy(void* p0, void* p1, uint p2);
+	public static extern unsafe void* memcpy(void* dest, void* src, uint count);
 	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true), SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int ReadFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
+	public static extern unsafe int ReadFile(void* hFile, void* lpBuffer, uint nNumberOfBytesToRead, uint* lpNumberOfBytesRead, _OVERLAPPED* lpOverlapped);
 
 	internal unsafe static int ParseBoot(BOOT* boot, byte[] sBufArray)
 	{
